@@ -72,12 +72,7 @@ public static class Host {
 			Engine.Frame();
 			break;
 		case "tap":
-			GameObject target = GameObject.Find(word[1]);
-			if (target == null) {
-				Console.WriteLine("no " + word[1] + " on this screen");
-				return;
-			}
-			Vector3 at = target.transform.position;
+			Vector3 at = GameObject.Find(word[1]).transform.position;
 			Press(TouchPhase.Began, at);
 			Show(before);
 			before = Shown();
