@@ -38,6 +38,7 @@ public class sendScore : MonoBehaviour {
 			
 		} else { iTween.MoveTo(GameObject.Find("warning") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			Debug.Log("WWW Error: "+ www.error);
+			ch=false;
 			
 		}
 		GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -5)  ; 

@@ -156,10 +156,18 @@ public class JobsTests {
 	}
 
 	[Fact]
-	public void NoServerShowsTheWarning() {
-		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+	public void NoServerShowsTheWarningAndATapOnceItIsBackPostsAgain() {
+		var none = new WebProxy("http://127.0.0.1:" + FreePort());
+		HttpClient.DefaultProxy = none;
 		Register("Nima", "nima@mail.com");
 		Assert.True(Shown("warning"));
+		HttpClient.DefaultProxy = server;
+		Assert.Contains("registerUser=Nima*nima@mail.com", Play("tap reg"));
+		HttpClient.DefaultProxy = none;
+		Submit(150);
+		Assert.True(Shown("warning"));
+		HttpClient.DefaultProxy = server;
+		Assert.Contains("submitScore=nima*150", Play("tap send"));
 	}
 
 	[Fact]
