@@ -136,7 +136,7 @@ public class send : MonoBehaviour {
 				
 				
 				
-				Ray ray = Camera.main.ScreenPointToRay(Input.touches[Input.touchCount-1].position);
+				Ray ray = Camera.main.ScreenPointToRay(touch.position);
 				
 				RaycastHit hit;
 				

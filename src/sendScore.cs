@@ -138,7 +138,7 @@ public class sendScore : MonoBehaviour {
 				
 				
 				
-				Ray ray = Camera.main.ScreenPointToRay(Input.touches[Input.touchCount-1].position);
+				Ray ray = Camera.main.ScreenPointToRay(touch.position);
 				
 				RaycastHit hit;
 				
