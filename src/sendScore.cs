@@ -152,7 +152,6 @@ public class sendScore : MonoBehaviour {
 						case "send":
 						print("S");
 							
-							GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -7.765907f)  ; 
 			
 					iTween.MoveTo(GameObject.Find("senfe") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);
 					iTween.MoveTo(GameObject.Find("warning") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);
@@ -165,6 +164,7 @@ public class sendScore : MonoBehaviour {
 							
 							if(nameInput != string.Empty && !ch)
 							{       ch=true;
+							GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -7.765907f)  ; 
 							nameInput = nameInput.ToLower();
 								
 								
