@@ -18,7 +18,7 @@ public class send : MonoBehaviour {
 	string nameInput = string.Empty;
 	string emailInput = string.Empty;
 	string request = string.Empty;
-	bool Wait = false , ch = false; 
+	bool Wait = false , sending = false; 
 	static Dictionary<string, int> ad;
 	float timer = 60 ;
 	static Regex ValidEmailRegex = CreateValidEmailRegex();
@@ -49,7 +49,7 @@ public class send : MonoBehaviour {
 			
 		} else { iTween.MoveTo(GameObject.Find("warning") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			Debug.Log("WWW Error: "+ www.error);
-			ch=false;
+			sending=false;
 			
 		}
 		GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -5)  ; 
@@ -57,7 +57,7 @@ public class send : MonoBehaviour {
 	}
 	void next(){
 		iTween.MoveTo(GameObject.Find("warning") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);
-		ch=false;
+		sending=false;
 		request = www1.text ;
 		print(request);
 		if (request.Contains("Reg.Sucs")){
@@ -169,9 +169,9 @@ public class send : MonoBehaviour {
 				
 						hit.collider.gameObject.transform.localScale = new Vector3(.23f , .23f, .23f); 
 			
-							if(nameInput != string.Empty && EmailIsValid(emailInput) && !ch && nameInput.Length >=3){
+							if(nameInput != string.Empty && EmailIsValid(emailInput) && !sending && nameInput.Length >=3){
 								GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -7.765907f)  ; 
-							ch=true;
+							sending=true;
 							iTween.MoveTo(GameObject.Find("name") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);
 							   iTween.MoveTo(GameObject.Find("email") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);
 					 iTween.MoveTo(GameObject.Find("warning") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);

@@ -10,8 +10,8 @@ public class sendScore : MonoBehaviour {
 	private WWW  www1;
 	string nameInput = string.Empty;
 	public Font font ;
-	bool ch=false;
-	bool ch1=false;
+	bool sending=false;
+	bool submitted=false;
 	static Dictionary<string, int> ac;
 	// Use this for initialization
 	void Start ()
@@ -38,7 +38,7 @@ public class sendScore : MonoBehaviour {
 			
 		} else { iTween.MoveTo(GameObject.Find("warning") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			Debug.Log("WWW Error: "+ www.error);
-			ch=false;
+			sending=false;
 			
 		}
 		GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -5)  ; 
@@ -53,7 +53,7 @@ public class sendScore : MonoBehaviour {
 			iTween.MoveTo(GameObject.Find("inter") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 		}
 		string b = www1.text ;
-		ch=false;
+		sending=false;
 		print(b);
 		if (b.Contains("Con.Failed")){
 		iTween.MoveTo(GameObject.Find("warning") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
@@ -65,7 +65,7 @@ public class sendScore : MonoBehaviour {
 			GameObject.Find("down").renderer.material.color = Color.green;
 			
 			iTween.MoveTo(GameObject.Find("back") , new Vector3(0 , 0 , -7.661197f) , 0.5f);
-			ch1=true;
+			submitted=true;
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 			PlayerPrefs.SetFloat("ScorePlayer" , GetScore(b));
@@ -81,7 +81,7 @@ public class sendScore : MonoBehaviour {
 			GameObject.Find("down").renderer.material.color = Color.green;
 			
 			iTween.MoveTo(GameObject.Find("back") , new Vector3(0 , 0 , -7.661197f) , 0.5f);
-			ch1=true;
+			submitted=true;
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 			
@@ -95,7 +95,7 @@ public class sendScore : MonoBehaviour {
 			GameObject.Find("down").renderer.material.color = Color.green;
 			
 			iTween.MoveTo(GameObject.Find("back") , new Vector3(0 , 0 , -7.661197f) , 0.5f);
-			ch1=true;
+			submitted=true;
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 			PlayerPrefs.SetFloat("ScorePlayer" , GetScore(b));
@@ -111,7 +111,7 @@ public class sendScore : MonoBehaviour {
 			GameObject.Find("down").renderer.material.color = Color.red;
 			
 			iTween.MoveTo(GameObject.Find("back") , new Vector3(0 , 0 , -7.661197f) , 0.5f);
-			ch1=true;
+			submitted=true;
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 			
@@ -126,7 +126,7 @@ public class sendScore : MonoBehaviour {
 	void Update () {
 		 
 		if(Input.GetKeyDown(KeyCode.Escape)){ 
-			if (!ch1){
+			if (!submitted){
 			Application.LoadLevel("finish");
 			}else{
 			Application.LoadLevel("start");	
@@ -162,8 +162,8 @@ public class sendScore : MonoBehaviour {
 							}
 							hit.collider.gameObject.transform.localScale = new Vector3(.23f , .23f, .23f); 
 							
-							if(nameInput != string.Empty && !ch)
-							{       ch=true;
+							if(nameInput != string.Empty && !sending)
+							{       sending=true;
 							GameObject.Find("Loading").transform.position = new Vector3(GameObject.Find("Loading").transform.position.x , GameObject.Find("Loading").transform.position.y , -7.765907f)  ; 
 							nameInput = nameInput.ToLower();
 								
