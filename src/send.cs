@@ -17,7 +17,7 @@ public class send : MonoBehaviour {
 	
 	string nameInput = string.Empty;
 	string emailInput = string.Empty;
-	string request = string.Empty;
+	string answer = string.Empty;
 	bool Wait = false , sending = false; 
 	static Dictionary<string, int> ad;
 	float timer = 60 ;
@@ -58,9 +58,9 @@ public class send : MonoBehaviour {
 	void next(){
 		iTween.MoveTo(GameObject.Find("warning") , new Vector3(-1.955184f , .9401388f , -7.624856f) , 0.5f);
 		sending=false;
-		request = www1.text ;
-		print(request);
-		if (request.Contains("Reg.Sucs")){
+		answer = www1.text ;
+		print(answer);
+		if (answer.Contains("Reg.Sucs")){
 		iTween.MoveTo(GameObject.Find("reg_succs") , new Vector3(0, 0.9401388f, -7.624856f) , 0.5f);
 			
 			GameObject.Find("top").renderer.material.color = Color.green;
@@ -74,12 +74,12 @@ public class send : MonoBehaviour {
 			
 			iTween.MoveTo(GameObject.Find("reg") , new Vector3(0, -1, -7.624856f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("signin") , new Vector3(0, -1, -7.624856f) , 0.5f);
-		}else if (request.Contains("Reg.Failed")){
+		}else if (answer.Contains("Reg.Failed")){
 		iTween.MoveTo(GameObject.Find("email_name") , new Vector3(0, 0.9401388f, -7.624856f) , 0.5f);
 			
 		GameObject.Find("top").renderer.material.color = Color.red;
 		GameObject.Find("down").renderer.material.color = Color.red;
-		}else  if (request.Contains("Con.Failed")){
+		}else  if (answer.Contains("Con.Failed")){
 		iTween.MoveTo(GameObject.Find("warning") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 		}
 			

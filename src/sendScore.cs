@@ -52,12 +52,12 @@ public class sendScore : MonoBehaviour {
 		{
 			iTween.MoveTo(GameObject.Find("inter") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 		}
-		string b = www1.text ;
+		string answer = www1.text ;
 		sending=false;
-		print(b);
-		if (b.Contains("Con.Failed")){
+		print(answer);
+		if (answer.Contains("Con.Failed")){
 		iTween.MoveTo(GameObject.Find("warning") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
-		}else if (b.Contains("ScoreButNotRecord")){
+		}else if (answer.Contains("ScoreButNotRecord")){
 			iTween.MoveTo(GameObject.Find("ScnortRe") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 				
 			PlayerPrefs.SetString("namePlayer" ,nameInput );
@@ -68,12 +68,12 @@ public class sendScore : MonoBehaviour {
 			submitted=true;
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
-			PlayerPrefs.SetFloat("ScorePlayer" , GetScore(b));
+			PlayerPrefs.SetFloat("ScorePlayer" , GetScore(answer));
 			
-			print(GetScore(b));
+			print(GetScore(answer));
 			
 		}
-		else if (b.Contains("RecordButNotScore")){
+		else if (answer.Contains("RecordButNotScore")){
 			iTween.MoveTo(GameObject.Find("RenotSc") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			
 			PlayerPrefs.SetString("namePlayer" ,nameInput );
@@ -86,7 +86,7 @@ public class sendScore : MonoBehaviour {
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 			
 			
-		}else if (b.Contains("NewRecordAndScore")){
+		}else if (answer.Contains("NewRecordAndScore")){
 			iTween.MoveTo(GameObject.Find("ReSc") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			
 			
@@ -98,11 +98,11 @@ public class sendScore : MonoBehaviour {
 			submitted=true;
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
-			PlayerPrefs.SetFloat("ScorePlayer" , GetScore(b));
+			PlayerPrefs.SetFloat("ScorePlayer" , GetScore(answer));
 			
-			print(GetScore(b));
+			print(GetScore(answer));
 			
-		}else if (b.Contains("NotRecordNotScore")){
+		}else if (answer.Contains("NotRecordNotScore")){
 			iTween.MoveTo(GameObject.Find("notReSc") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			
 			
@@ -115,7 +115,7 @@ public class sendScore : MonoBehaviour {
 		iTween.MoveTo(GameObject.Find("signout") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 		iTween.MoveTo(GameObject.Find("send") , new Vector3(0 , -1 , -7.661197f) , 0.5f);
 			
-		}else if (b.Contains("RegisterFirst")){
+		}else if (answer.Contains("RegisterFirst")){
 		iTween.MoveTo(GameObject.Find("senfe") , new Vector3(0 , .9401388f , -7.624856f) , 0.5f);
 			
 		GameObject.Find("top").renderer.material.color = Color.red;
