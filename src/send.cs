@@ -111,9 +111,7 @@ public class send : MonoBehaviour {
 		return new Regex(validEmailPattern , RegexOptions.IgnoreCase  );
 	}
 	internal static bool EmailIsValid (string emailAddress){
-		bool isValid = ValidEmailRegex.IsMatch(emailAddress);
-		
-		return isValid;
+		return ValidEmailRegex.IsMatch(emailAddress);
 	}
 	void Update () {
 
